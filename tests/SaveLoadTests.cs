@@ -1,22 +1,11 @@
-using System.IO;
-using UnityEngine;
 using Xunit;
 
-// The engine and the game keep their state in statics, so tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
-public class SaveLoadTests
+public class SaveLoadTests : GameTest
 {
-    public SaveLoadTests()
-    {
-        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-    }
-
     [Fact]
     public void SavedProgressIsReadBackIntoAFreshSave()
     {
-        SaveData.Instance = new SaveData { Coins = 320, XP = 40, CurrentRank = Rank.Three };
-        GSF_SaveLoad.SaveProgress();
+        Save(320, 40, Rank.Three);
 
         SaveData.Instance = new SaveData();
         GSF_SaveLoad.LoadProgress();
