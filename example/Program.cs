@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using IxdaRen.SwiftShadows;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
 
 // Starts the placement screen as Unity would load it, then takes one player action a line.
 // Usage: dotnet run --project example -- campaign LEVEL | sandbox
@@ -12,12 +15,15 @@ PlacementScene scene = PlacementScene.Build(sandbox, sandbox || args.Length < 2 
 BattlePlacement battle = scene.Battle;
 EngineLoop.Run(1);
 PrintScreen();
+var boundsCache = new ColliderToRendererBoundsCache();
+var bodies = new Dictionary<string, GameObject>();
 
 string line;
 while ((line = Console.ReadLine()) != null)
 {
     string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     string refused = null;
+    bool screen = true;
     switch (words.FirstOrDefault())
     {
         case "unit" when words.Length == 2:
@@ -52,8 +58,46 @@ while ((line = Console.ReadLine()) != null)
             battle.BackButton();
             Console.WriteLine("Scene loaded: " + SceneManager.ActiveScene);
             return;
+        case "xp" when words.Length == 2 && int.TryParse(words[1], out int xp):
+            XPManager.Instance.AddXp(xp);
+            Console.WriteLine($"Rank: {XPManager.Instance.GetRankName()} ({XPManager.Instance.GetRankBadge(XPManager.Instance.PlayerRank).name})"
+                + $"   XP: {SaveData.Instance.XP}   still required: {XPManager.Instance.GetRequiredXP() - SaveData.Instance.XP}"
+                + $"   saved in {Application.persistentDataPath}");
+            screen = false;
+            break;
+        case "pause":
+            EngineLoop.Pause();
+            Console.WriteLine($"Now {DateTime.Now:yyyy-MM-dd HH:mm}; notification types {NPBinding.NotificationService.RegisteredTypes}; scheduled:");
+            NPBinding.NotificationService.Scheduled.ForEach(n => Console.WriteLine($"  {n.FireDate:yyyy-MM-dd HH:mm}, repeat {n.RepeatInterval}: {n.AlertBody}"));
+            screen = false;
+            break;
+        case "collider" when words.Length == 2 || words.Length == 8:
+            bodies[words[1]] = new GameObject(words[1]);
+            bodies[words[1]].AddComponent<Collider>();
+            if (words.Length == 8)
+            {
+                bodies[words[1]].AddComponent<Renderer>().bounds = ReadBounds(words);
+            }
+            Console.WriteLine(words[1] + ": a collider " + (words.Length == 8 ? "with a renderer" : "without a renderer"));
+            screen = false;
+            break;
+        case "renderer" when words.Length == 8 && bodies.ContainsKey(words[1]) && bodies[words[1]].GetComponent<Renderer>() != null:
+            bodies[words[1]].GetComponent<Renderer>().bounds = ReadBounds(words);
+            Console.WriteLine(words[1] + ": renderer bounds now " + ReadBounds(words));
+            screen = false;
+            break;
+        case "bounds" when words.Length == 2 && bodies.ContainsKey(words[1]):
+            Console.WriteLine(words[1] + ": " + (boundsCache.GetRendererBoundsFromCollider(bodies[words[1]].GetComponent<Collider>(), out Bounds bounds) ? bounds.ToString() : "no bounds"));
+            screen = false;
+            break;
+        case "clearcache":
+            boundsCache.Clear();
+            Console.WriteLine("Bounds cache cleared");
+            screen = false;
+            break;
         default:
-            Console.WriteLine("Lines: unit NAME | cell ROW COLUMN | team A|B | clear | go | back");
+            Console.WriteLine("Lines: unit NAME | cell ROW COLUMN | team A|B | clear | go | back | xp N | pause"
+                + " | collider NAME [CX CY CZ SX SY SZ] | renderer NAME CX CY CZ SX SY SZ | bounds NAME | clearcache");
             continue;
     }
     if (refused != null)
@@ -61,7 +105,16 @@ while ((line = Console.ReadLine()) != null)
         Console.WriteLine("(" + refused + ")");
     }
     EngineLoop.Run(1);
-    PrintScreen();
+    if (screen)
+    {
+        PrintScreen();
+    }
+}
+
+Bounds ReadBounds(string[] words)
+{
+    float[] n = words.Skip(2).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+    return new Bounds(new Vector3(n[0], n[1], n[2]), new Vector3(n[3], n[4], n[5]));
 }
 
 string Units(List<CellProperties> team) =>
