@@ -261,7 +261,7 @@ namespace UnityEngine
         internal static readonly List<(MonoBehaviour Owner, IEnumerator Routine)> Coroutines = new List<(MonoBehaviour, IEnumerator)>();
         internal static readonly List<AsyncOperation> Loads = new List<AsyncOperation>();
 
-        public static float time { get; private set; }
+        internal static float time { get; private set; }
 
         private static List<MonoBehaviour> Running() => GameObject.Scene.Where(g => g.activeInHierarchy)
             .SelectMany(g => g.Components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
