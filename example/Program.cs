@@ -66,9 +66,11 @@ while ((line = Console.ReadLine()) != null)
             screen = false;
             break;
         case "pause":
-            EngineLoop.Pause();
+            EngineLoop.Pause(true);
             Console.WriteLine($"Now {DateTime.Now:yyyy-MM-dd HH:mm}; notification types {NPBinding.NotificationService.RegisteredTypes}; scheduled:");
             NPBinding.NotificationService.Scheduled.ForEach(n => Console.WriteLine($"  {n.FireDate:yyyy-MM-dd HH:mm}, repeat {n.RepeatInterval}: {n.AlertBody}"));
+            EngineLoop.Pause(false);
+            Console.WriteLine($"Back in the app; scheduled: {NPBinding.NotificationService.Scheduled.Count}");
             screen = false;
             break;
         case "collider" when words.Length == 2 || words.Length == 8:

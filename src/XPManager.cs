@@ -96,9 +96,13 @@ public class XPManager : MonoBehaviour
         if (pauseState)
         {
             // 21600 seconds is six hours. A new reminder is scheduled on every pause, with no
-            // repeat.
+            // repeat, and cancelled when the app comes back.
             CrossPlatformNotification _notification             = CreateNotification(21600, eNotificationRepeatInterval.NONE);
             NPBinding.NotificationService.ScheduleLocalNotification(_notification);
+        }
+        else
+        {
+            NPBinding.NotificationService.CancelAllLocalNotification();
         }
     }
 

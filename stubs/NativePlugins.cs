@@ -52,6 +52,8 @@ namespace VoxelBusters.NativePlugins
         public void RegisterNotificationTypes(NotificationType types) => RegisteredTypes = types;
 
         public void ScheduleLocalNotification(CrossPlatformNotification notification) => Scheduled.Add(notification);
+
+        public void CancelAllLocalNotification() => Scheduled.Clear();
     }
 
     public static class NPBinding

@@ -309,11 +309,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The app goes to the background: OnApplicationPause(true) on every running behaviour.
+        /// The app goes to the background (true) or comes back (false): OnApplicationPause on every
+        /// running behaviour.
         /// </summary>
-        public static void Pause()
+        public static void Pause(bool pauseState)
         {
-            Running().ForEach(b => b.Send("OnApplicationPause", true));
+            Running().ForEach(b => b.Send("OnApplicationPause", pauseState));
         }
     }
 

@@ -61,18 +61,20 @@ public class XPTests : GameTest
     }
 
     [Fact]
-    public void TypesAreRegisteredAtStartAndEachPauseSchedulesOneReminderSixHoursAhead()
+    public void TypesAreRegisteredAtStartAndEachPauseSchedulesOneReminderSixHoursAheadThatResumeCancels()
     {
         NotificationService service = NPBinding.NotificationService;
         service.RegisteredTypes = NotificationType.None;
         Open(false);
         Assert.Equal(NotificationType.Alert | NotificationType.Badge | NotificationType.Sound, service.RegisteredTypes);
 
-        int before = service.Scheduled.Count;
         DateTime now = DateTime.Now;
-        EngineLoop.Pause();
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+        Assert.Empty(service.Scheduled);
+        EngineLoop.Pause(true);
 
-        CrossPlatformNotification reminder = service.Scheduled.Skip(before).Single();
+        CrossPlatformNotification reminder = service.Scheduled.Single();
         Assert.InRange(reminder.FireDate, now.AddHours(6), DateTime.Now.AddHours(6));
         Assert.Equal(eNotificationRepeatInterval.NONE, reminder.RepeatInterval);
     }
