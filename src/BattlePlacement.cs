@@ -141,9 +141,9 @@ public class BattlePlacement : MonoBehaviour
         RankIcon.sprite = XPManager.Instance.GetRankBadge(SaveData.Instance.CurrentRank);                                // Set Current Player Rank
         RankName.text = XPManager.Instance.GetRankName();
 
-        // Both casts avoid integer division, which would leave the bar empty until a promotion.
+        // The cast avoids integer division, which would leave the bar empty until a promotion.
         // Example: 50 XP out of 200 required fills 0.25.
-        XPBar.fillAmount = (float)SaveData.Instance.XP / (float)XPManager.Instance.GetRequiredXP();                     // Fill the XP bar depending on the progress
+        XPBar.fillAmount = (float)SaveData.Instance.XP / XPManager.Instance.GetRequiredXP();                     // Fill the XP bar depending on the progress
 
 
         /*====================================================================================================================*
@@ -377,7 +377,7 @@ public class BattlePlacement : MonoBehaviour
         {
             for (int y = 0; y < Columns; y ++)
             {
-                GameObject Cell = Instantiate(UICell, Parent.transform.position, Quaternion.identity) as GameObject;
+                GameObject Cell = Instantiate(UICell, Parent.transform.position, Quaternion.identity);
                 Cell.transform.SetParent(Parent);
                 // Row and column are cached right after Instantiate, before the cell's own Start
                 // runs.
@@ -476,7 +476,7 @@ public class BattlePlacement : MonoBehaviour
     {
         for(int x = 0; x < Soldiers.Count; x ++)
         {
-            GameObject Go = Instantiate(SoldierButton, SoldiersPanel.transform.position, Quaternion.identity) as GameObject;
+            GameObject Go = Instantiate(SoldierButton, SoldiersPanel.transform.position, Quaternion.identity);
             Go.transform.SetParent(SoldiersPanel);
 
             // SetButton reads SaveData and XPManager, so the save must already be loaded.
@@ -504,7 +504,7 @@ public class BattlePlacement : MonoBehaviour
     {
         for (int x = 0; x < Vehicles.Count; x ++)
         {
-            GameObject Go = Instantiate(VehicleButton, VehiclesPanel.transform.position, Quaternion.identity) as GameObject;
+            GameObject Go = Instantiate(VehicleButton, VehiclesPanel.transform.position, Quaternion.identity);
             Go.transform.SetParent(VehiclesPanel);
 
             AssignVehicleProperties(Vehicles[x], Go.GetComponent<VehicleButton>());
