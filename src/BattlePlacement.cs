@@ -450,7 +450,7 @@ public class BattlePlacement : MonoBehaviour
 
             string mRank = MilitaryNode["rank"].InnerText;
             // Enum.Parse is case-sensitive here and throws when the text is not a Rank name.
-            Rank parse = (Rank)System.Enum.Parse(typeof(Rank), mRank);
+            Rank RequiredRank = (Rank)System.Enum.Parse(typeof(Rank), mRank);
 
             // Any other Identifier parses the file but keeps nothing.
             switch (Identifier)
@@ -459,10 +459,10 @@ public class BattlePlacement : MonoBehaviour
                     // Icon and prefab are loaded from Resources under
                     // Database/Infantry/<index>/Icon/<name> and Prefab/<name>. Resources.Load
                     // yields null when the asset is missing.
-                    Soldiers.Add(new Infantry(int.Parse(mIndex), mName, Resources.Load<Sprite>("Database/Infantry/" + mIndex + "/Icon/" + mName), int.Parse(mPrice), int.Parse(mXP), Resources.Load<GameObject>("Database/Infantry/" + mIndex + "/Prefab/" + mName), parse));
+                    Soldiers.Add(new Infantry(int.Parse(mIndex), mName, Resources.Load<Sprite>("Database/Infantry/" + mIndex + "/Icon/" + mName), int.Parse(mPrice), int.Parse(mXP), Resources.Load<GameObject>("Database/Infantry/" + mIndex + "/Prefab/" + mName), RequiredRank));
                     break;
                 case "Vehicles":
-                    Vehicles.Add(new Vehicle(int.Parse(mIndex), mName, Resources.Load<Sprite>("Database/Vehicles/" + mIndex + "/Icon/" + mName), int.Parse(mPrice), int.Parse(mXP), Resources.Load<GameObject>("Database/Vehicles/" + mIndex + "/Prefab/" + mName), parse));
+                    Vehicles.Add(new Vehicle(int.Parse(mIndex), mName, Resources.Load<Sprite>("Database/Vehicles/" + mIndex + "/Icon/" + mName), int.Parse(mPrice), int.Parse(mXP), Resources.Load<GameObject>("Database/Vehicles/" + mIndex + "/Prefab/" + mName), RequiredRank));
                     break;
             }
         }
@@ -484,19 +484,19 @@ public class BattlePlacement : MonoBehaviour
         }
     }
 
-    private void AssignSoldierProperties(Infantry Soldier, InfantryButton Infantry)
+    private void AssignSoldierProperties(Infantry Soldier, InfantryButton InfantryButton)
     {
         #region DataAssignment
-        Infantry.name = Soldier.Name;
-        Infantry.InfantryProperties.Index = Soldier.Index;
-        Infantry.InfantryProperties.Name = Soldier.Name;
-        Infantry.InfantryProperties.Icon = Soldier.Icon;
-        Infantry.InfantryProperties.Price = Soldier.Price;
-        Infantry.InfantryProperties.xpAmount = Soldier.xpAmount;
-        Infantry.InfantryProperties.InfantryPrefab = Soldier.InfantryPrefab;
-        Infantry.InfantryProperties.RequiredRank = Soldier.RequiredRank;
+        InfantryButton.name = Soldier.Name;
+        InfantryButton.InfantryProperties.Index = Soldier.Index;
+        InfantryButton.InfantryProperties.Name = Soldier.Name;
+        InfantryButton.InfantryProperties.Icon = Soldier.Icon;
+        InfantryButton.InfantryProperties.Price = Soldier.Price;
+        InfantryButton.InfantryProperties.xpAmount = Soldier.xpAmount;
+        InfantryButton.InfantryProperties.InfantryPrefab = Soldier.InfantryPrefab;
+        InfantryButton.InfantryProperties.RequiredRank = Soldier.RequiredRank;
 
-        Infantry.SetButton();
+        InfantryButton.SetButton();
         #endregion
     }
 

@@ -18,7 +18,7 @@ public class XPManager : MonoBehaviour
     public XPLevels[] RankLevels;
     //////////////////////////////////
 
-    private int GetXP;
+    private int RequiredXP;
     private string rankName;
 
     private XPLevels TempRank;
@@ -160,11 +160,11 @@ public class XPManager : MonoBehaviour
             if (PlayerRank == RankLevels[x].LevelRank)
             {
                 if (x != RankLevels.Length - 1)
-                    GetXP = RankLevels[x + 1].RequiredXP;
+                    RequiredXP = RankLevels[x + 1].RequiredXP;
             }
         }
 
-        return GetXP;
+        return RequiredXP;
     }
 
     public void AddXp(int Amount)
