@@ -11,8 +11,6 @@ public class XPManager : MonoBehaviour
 {
     public static XPManager Instance { get; private set; }                    // Singleton Instance
 
-    private NotificationType                        m_notificationType;
-
     // Reference for Player Rank /////
     public Rank PlayerRank;
     public XPLevels[] RankLevels;
